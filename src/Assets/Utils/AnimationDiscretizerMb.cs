@@ -63,7 +63,7 @@ namespace Assets.Utils {
 
                 // Each pass records the pose left by the previous sample before taking the next
                 // one.
-                for (int j = 1; j < samples; j++) {
+                for (int j = 1; j <= samples; j++) {
                     locations.Add(
                         new KeyValuePair<Vector3, Quaternion>(transform.position, transform.rotation));
                     clip.SampleAnimation(gameObject, j*SamplesPerSec);

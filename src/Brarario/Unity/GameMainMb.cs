@@ -79,6 +79,36 @@ namespace Brarario.Unity
         }
 
         [PublicAPI("Unity MB API")]
+        private void Start()
+        {
+            registerUnityLogging();
+            startLoggingToFile();
+            startLoggingToGraylog();
+            if (File.Exists(BUILD_VALIDATION_FILE))
+            {
+                string error;
+                bool isValid = BuildValidator.Validate(out error);
+                File.WriteAllText(BUILD_VALIDATION_FILE, isValid ? "Build validation passed." : "Build validation failed. " + error);
+                terminateProgram();
+                return;
+            }
+            if (!initialize())
+                return;
+            m_main = new Main();
+            m_main.Value.NewGameStarted += onNewGameStarted;
+            m_main.Value.GameTerminated += onGameTerminated;
+            // The available mods are the IMod types of the loaded assemblies that can hold one.
+            Assembly coreAssembly = typeof(IMod).Assembly;
+            ImmutableArray<AvailableModData> mods = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(x => x == coreAssembly || x.GetReferencedAssemblies().Any(r => r.FullName == coreAssembly.FullName))
+                .SelectMany(x => x.GetTypes())
+                .Where(x => typeof(IMod).IsAssignableFrom(x) && !x.IsAbstract)
+                .Select(x => new AvailableModData(x))
+                .ToImmutableArray();
+            m_main.Value.StartNewGame(GetComponent<GameDebugConfigMb>().GetNewGameConfigs(getMaps(mods)));
+        }
+
+        [PublicAPI("Unity MB API")]
         private void Update()
         {
             // There is nothing to run before a game exists, or after a fatal error or quit.
@@ -231,9 +261,9 @@ namespace Brarario.Unity
                 {
                     if (file.CreationTimeUtc < dateTime && file.Name.EndsWith(extension))
                     {
+                        val1 += file.Length;
                         file.Delete();
                         ++num;
-                        val1 += file.Length;
                     }
                 }
 

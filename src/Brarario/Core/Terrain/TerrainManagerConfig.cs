@@ -1,0 +1,7 @@
+namespace Brarario.Core.Terrain
+{
+    public class TerrainManagerConfig : IConfig
+    {
+        public int ExtendTerrainByCloningCount;
+    }
+}
