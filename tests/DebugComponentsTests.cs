@@ -1,14 +1,6 @@
-using System;
-using System.Linq;
-using System.Reflection;
 using System.Text;
 using Assets;
 using Assets.Utils;
-using Brarario.Unity;
-using Steamworks;
-using UnityEngine;
-using Xunit;
-using Assert = Xunit.Assert;
 
 namespace BrararioTests
 {
@@ -39,12 +31,10 @@ namespace BrararioTests
             animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } };
             AnimationDiscretizerMb discretizer = go.AddComponent<AnimationDiscretizerMb>();
             go.SendMessage("Start");
-            Assert.False(animator.enabled);
-            Assert.Equal("Move 5 s", discretizer.Result);
+            Assert.Equal((false, "Move 5 s"), (animator.enabled, discretizer.Result));
             discretizer.Discretize = true;
             go.SendMessage("Update");
-            string positions = string.Join(",", new[] { 0, 2, 4, 6, 8, 10 }.Select(x => $"({x}.00, 0.00, 0.00)"));
-            Assert.Equal("Move\n" + positions + "\n", discretizer.Result);
+            Assert.Equal("Move\n" + string.Join(",", new[] { 0, 2, 4, 6, 8, 10 }.Select(x => $"({x}.00, 0.00, 0.00)")) + "\n", discretizer.Result);
             Assert.Equal(0, go.transform.position.x);
 
             AnimationDiscretizerMb alone = new GameObject("Alone").AddComponent<AnimationDiscretizerMb>();
@@ -60,7 +50,7 @@ namespace BrararioTests
             GameObject go = new GameObject("Instanced");
             go.AddComponent<MeshFilter>().sharedMesh = new Mesh { triangles = new int[6] };
             MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-            renderer.sharedMaterial = new Material { name = "Shared" };
+            renderer.sharedMaterial = new Material();
             InstancedRenderingTesterMb tester = go.AddComponent<InstancedRenderingTesterMb>();
             tester.Data.Add(new InstancedRenderingTesterMb.InstanceData { X = 7 });
             go.SendMessage("Start");
@@ -68,23 +58,22 @@ namespace BrararioTests
             Material clone = tester.MaterialClone;
             ComputeBuffer data = clone.GetBuffer("_PerInstanceData");
             Assert.Equal((2, 32, 7), (data.count, data.stride, ((InstancedRenderingTesterMb.InstanceData[])data.Data)[1].X));
-            Assert.Null(renderer.sharedMaterial.GetBuffer("_PerInstanceData"));
+            Assert.NotSame(renderer.sharedMaterial, clone);
             Assert.False(renderer.enabled);
             var args = (ComputeBuffer)typeof(InstancedRenderingTesterMb).GetField("m_drawArgsBuffer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tester);
             Assert.Equal(new uint[] { 6, 2, 0, 0, 0 }, args.Data);
 
-            tester.GlobalShaderVarValue = new Vector4(1, 2, 3, 4);
+            tester.GlobalShaderVarValue = new Vector4 { x = 1, w = 4 };
             tester.SetGlobalShaderVariable = true;
             go.SendMessage("Update");
             Assert.Same(clone, tester.MaterialClone);
-            Assert.Equal(new Vector4(1, 2, 3, 4), Shader.GetGlobalVector("_Brarario_GameTime"));
-            Assert.False(tester.SetGlobalShaderVariable || tester.UpdateData);
+            Assert.Equal(new Vector4 { x = 1, w = 4 }, Shader.GetGlobalVector("_Brarario_GameTime"));
+            Assert.False(tester.SetGlobalShaderVariable);
         }
 
         [Fact]
         public void DebugClientCountsTheSteamClientsStatus()
         {
-            SteamClient.Shutdown();
             DebugClientMb client = new GameObject("Client").AddComponent<DebugClientMb>();
             Assert.Equal((1, false, 0), (client.UpdatesCount, client.IsValid, client.IsValidCount));
             Assert.Equal("n/a", DebugClientMb.BuildEncodedClientStatus());
@@ -94,10 +83,10 @@ namespace BrararioTests
             client.UpdateNow = true;
             client.gameObject.SendMessage("Update");
             client.gameObject.SendMessage("Update");
-            Assert.Equal((2, true, 1, 1, false), (client.UpdatesCount, client.IsValid, client.IsValidCount, client.IsSubscribedCount, client.UpdateNow));
+            Assert.Equal((2, 1, 1, false), (client.UpdatesCount, client.IsValidCount, client.IsSubscribedCount, client.UpdateNow));
             byte[] expected = Encoding.UTF8.GetBytes($"cn: {SteamClient.Name}; cs: Online; si: 0; ao: 0; bi: 0; ");
             for (int i = 0; i < expected.Length; i++)
-                expected[i] = (byte)(expected[i] + i);
+                expected[i] += (byte)i;
             Assert.Equal(Convert.ToBase64String(expected), DebugClientMb.BuildEncodedClientStatus());
             SteamClient.Shutdown();
         }

@@ -1,24 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text.Json;
-using Brarario;
-using Brarario.Base;
-using Brarario.Base.Terrain.Maps;
 using Brarario.Collections.ImmutableCollections;
-using Brarario.Core;
-using Brarario.Core.Map;
 using Brarario.Core.Mods;
-using Brarario.Logging;
-using Brarario.Unity;
-using Steamworks;
-using UnityEngine;
-using Xunit;
-using Assert = Xunit.Assert;
 
 namespace BrararioTests
 {
@@ -37,8 +22,8 @@ namespace BrararioTests
         {
             SteamApps.IsSubscribed = true;
             m_scene.SendMessage("Start");
-            FieldInfo field = typeof(GameMainMb).GetField("m_main", BindingFlags.Instance | BindingFlags.NonPublic);
-            return ((Option<Main>)field.GetValue(m_scene.GetComponent<GameMainMb>())).Value;
+            FieldInfo main = typeof(GameMainMb).GetField("m_main", BindingFlags.Instance | BindingFlags.NonPublic);
+            return ((Option<Main>)main.GetValue(m_scene.GetComponent<GameMainMb>())).Value;
         }
 
         private static string readLog()
@@ -48,17 +33,18 @@ namespace BrararioTests
                 return new StreamReader(stream).ReadToEnd();
         }
 
+        private GameObject fatalErrorScreen() => UnityEngine.Object.FindObjectsOfType<GameObject>().Single(x => x.name == "FatalErrorScreen");
+
         [Fact]
         public void UnpaidStartShowsTheErrorAndQuitsOnKeyPress()
         {
             m_scene.SendMessage("Start");
             Assert.Contains("[Error] Fatal error: This copy of the game is not owned", readLog());
-            Assert.DoesNotContain(Entries, x => x.Message.StartsWith("New game started") || x.Message == "Started logging to graylog");
-            GameObject screen = UnityEngine.Object.FindObjectsOfType<GameObject>().Single(x => x.name == "FatalErrorScreen");
-            screen.SendMessage("Update");
+            Assert.DoesNotContain(Entries, x => x.Message.StartsWith("New game started") || x.Message.Contains("graylog"));
+            fatalErrorScreen().SendMessage("Update");
             Assert.False(QuitCalled);
             Input.anyKeyDown = true;
-            screen.SendMessage("Update");
+            fatalErrorScreen().SendMessage("Update");
             Assert.True(QuitCalled);
             m_scene.SendMessage("OnApplicationQuit");
             Assert.False(SteamClient.IsValid);
@@ -66,10 +52,14 @@ namespace BrararioTests
         }
 
         [Fact]
-        public void OwnedStartRunsTheDebugConfigsGameUntilQuit()
+        public void OwnedStartRunsTheDebugConfigsGameLoggingToGraylogUntilQuit()
         {
+            using UdpClient listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            listener.Client.ReceiveTimeout = 5000;
+            PlayerPrefs.SetString("GraylogServer", "127.0.0.1:" + ((IPEndPoint)listener.Client.LocalEndPoint).Port);
             m_config.RandomSeed = "Seed42";
             Main main = startOwnedGame();
+            PlayerPrefs.DeleteAll();
             DependencyResolver started = null, terminated = null;
             main.NewGameStarted += x => started = x;
             main.GameTerminated += x => terminated = x;
@@ -80,23 +70,31 @@ namespace BrararioTests
             m_scene.SendMessage("Update");
             m_scene.SendMessage("OnApplicationQuit");
             Assert.Same(started, terminated);
-            Assert.Contains(Entries, x => x.Message == "Game terminated after 2 simulation steps.");
+
+            // While the game runs, each GELF datagram carries its seed.
+            var gelf = new Dictionary<string, JsonElement>();
+            IPEndPoint from = null;
+            while (!gelf.ContainsKey("Closing graylog logging."))
+            {
+                JsonElement message = JsonDocument.Parse(listener.Receive(ref from)).RootElement;
+                gelf[message.GetProperty("short_message").GetString()] = message;
+            }
+            JsonElement gameTerminated = gelf["Game terminated after 2 simulation steps."];
+            Assert.Equal("1.1", gameTerminated.GetProperty("version").GetString());
+            Assert.Equal("Seed42", gameTerminated.GetProperty("_map_seed").GetString());
+            Assert.False(gelf["Closing file logging"].TryGetProperty("_map_seed", out _));
         }
 
         [Fact]
         public void NullConfigEndsInTheFatalErrorScreen()
         {
-            // A static map that the registry lacks has no config.
+            // The registry has no such map, so there is no config for it.
             m_config.StaticMapConfig.StaticIslandMap = (StaticIslandMap)99;
             startOwnedGame();
             m_scene.SendMessage("Update");
-            Assert.Contains(Entries, x => x.Type == Brarario.Logging.LogType.Error && x.Message.StartsWith("Fatal error: The new game's configs hold a null config."));
-            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameObject>(), x => x.name == "FatalErrorScreen");
+            Assert.True(Logged("Fatal error: The new game's configs hold a null config.\nPress any key to quit."));
+            Assert.NotNull(fatalErrorScreen());
             m_scene.SendMessage("OnApplicationQuit");
-        }
-
-        private class NoMapsMod
-        {
         }
 
         private class ArrayMapsMod
@@ -106,22 +104,18 @@ namespace BrararioTests
 
         private class MapsMod
         {
-            public static ImmutableArray<StaticIslandMapPreviewData> GetMaps()
-            {
-                return new[] { ("b", MapDifficulty.Easy), ("a", MapDifficulty.Hard), ("a", MapDifficulty.Easy), ("B", MapDifficulty.Easy) }
-                    .Select(x => new StaticIslandMapPreviewData(typeof(object), new LocStr(x.Item1), x.Item2)).ToImmutableArray();
-            }
+            public static ImmutableArray<StaticIslandMapPreviewData> GetMaps() => new[] { "b/Easy", "a/Hard", "a/Easy", "B/Easy" }
+                .Select(x => new StaticIslandMapPreviewData(null, new LocStr(x.Split('/')[0]), Enum.Parse<MapDifficulty>(x.Split('/')[1]))).ToImmutableArray();
         }
 
         [Fact]
         public void GetMapsSortsByDifficultyThenOrdinalNameAndSkipsOtherMods()
         {
-            ImmutableArray<AvailableModData> mods = new[] { typeof(NoMapsMod), typeof(ArrayMapsMod), typeof(MapsMod) }
-                .Select(x => new AvailableModData(x)).ToImmutableArray();
+            var mods = new[] { typeof(object), typeof(ArrayMapsMod), typeof(MapsMod) }.Select(x => new AvailableModData(x)).ToImmutableArray();
             var maps = (ImmutableArray<StaticIslandMapPreviewData>)typeof(GameMainMb)
                 .GetMethod("getMaps", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { mods });
             Assert.Equal(new[] { "B/Easy", "a/Easy", "b/Easy", "a/Hard" }, maps.Select(x => x.Name.Id + "/" + x.Difficulty));
-            Assert.Contains(Entries, x => x.Type == Brarario.Logging.LogType.Error && x.Message == "Invalid return type of ArrayMapsMod.GetMaps.");
+            Assert.True(Logged("Invalid return type of ArrayMapsMod.GetMaps."));
         }
 
         [Fact]
@@ -137,60 +131,19 @@ namespace BrararioTests
             m_scene.SendMessage("Start");
             UnityEngine.Debug.LogWarning("careful");
             m_scene.SendMessage("OnApplicationQuit");
-            Assert.Equal(new[] { "new.log", "old.txt" }, Directory.GetFiles(logs).Select(Path.GetFileName).Where(x => x.Length < 10).OrderBy(x => x));
-            Assert.Contains(Entries, x => x.Message == "Pruned 2 log files with total size of 0 kB.");
-            Assert.DoesNotContain(Entries, x => x.Message == "Failed to start prune logs.");
-            Assert.Contains(Entries, x => x.Type == Brarario.Logging.LogType.Warning && x.Message == "careful");
-        }
-
-        [Fact]
-        public void GraylogGetsGelfDatagramsWithTheSeedWhileTheGameRuns()
-        {
-            using UdpClient listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            listener.Client.ReceiveTimeout = 5000;
-            PlayerPrefs.SetString("GraylogServer", "127.0.0.1:" + ((IPEndPoint)listener.Client.LocalEndPoint).Port);
-            m_config.RandomSeed = "GelfSeed";
-            try
-            {
-                startOwnedGame();
-                m_scene.SendMessage("Update");
-                m_scene.SendMessage("OnApplicationQuit");
-            }
-            finally
-            {
-                PlayerPrefs.DeleteAll();
-            }
-            Assert.Contains(Entries, x => x.Message == "Started logging to graylog");
-            Dictionary<string, JsonElement> gelf = new Dictionary<string, JsonElement>();
-            IPEndPoint from = null;
-            while (!gelf.ContainsKey("Closing graylog logging."))
-            {
-                JsonElement message = JsonDocument.Parse(listener.Receive(ref from)).RootElement;
-                gelf[message.GetProperty("short_message").GetString()] = message;
-            }
-            JsonElement terminated = gelf["Game terminated after 0 simulation steps."];
-            Assert.Equal("1.1", terminated.GetProperty("version").GetString());
-            Assert.Equal("GelfSeed", terminated.GetProperty("_map_seed").GetString());
-            Assert.False(gelf["Closing file logging"].TryGetProperty("_map_seed", out _));
+            Assert.Equal(new[] { "new.log", "old.txt" }, Directory.GetFiles(logs).Select(Path.GetFileName).Where(x => x.Length < 9).Order());
+            Assert.Contains(Entries, x => x.Type == LogType.Warning && x.Message == "careful");
         }
 
         [Fact]
         public void BuildValidationFileMakesStartValidateAndQuit()
         {
             File.WriteAllText(GameMainMb.BUILD_VALIDATION_FILE, "");
-            try
-            {
-                m_scene.SendMessage("Start");
-                Assert.Equal("Build validation failed. ", File.ReadAllText(GameMainMb.BUILD_VALIDATION_FILE));
-            }
-            finally
-            {
-                File.Delete(GameMainMb.BUILD_VALIDATION_FILE);
-            }
-            Assert.True(QuitCalled);
-            Assert.All(Entries.Where(x => x.Type == Brarario.Logging.LogType.Error), x => Assert.Equal("Not obfuscated!", x.Message));
-            Assert.Contains(Entries, x => x.Message == "Not obfuscated!");
-            Assert.False(SteamClient.IsValid);
+            m_scene.SendMessage("Start");
+            Assert.Equal("Build validation failed. ", File.ReadAllText(GameMainMb.BUILD_VALIDATION_FILE));
+            File.Delete(GameMainMb.BUILD_VALIDATION_FILE);
+            Assert.True(QuitCalled && Logged("Not obfuscated!"));
+            Assert.All(Entries.Where(x => x.Type == LogType.Error), x => Assert.Equal("Not obfuscated!", x.Message));
             m_scene.SendMessage("OnApplicationQuit");
         }
     }

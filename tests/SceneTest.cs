@@ -1,10 +1,21 @@
-using System;
+global using System;
+global using System.IO;
+global using System.Linq;
+global using System.Reflection;
+global using Brarario;
+global using Brarario.Base;
+global using Brarario.Base.Terrain.Maps;
+global using Brarario.Core;
+global using Brarario.Core.Map;
+global using Brarario.Unity;
+global using Steamworks;
+global using UnityEngine;
+global using Xunit;
+global using Assert = Xunit.Assert;
+global using LogEntry = Brarario.Logging.LogEntry;
+global using LogType = Brarario.Logging.LogType;
 using System.Collections.Generic;
-using System.IO;
 using Brarario.Logging;
-using Steamworks;
-using UnityEngine;
-using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -30,15 +41,14 @@ namespace BrararioTests
             Application.quitting += onQuit;
         }
 
+        protected bool Logged(string message) => Entries.Any(x => x.Message == message);
+
         public void Dispose()
         {
             Log.LogReceived -= Entries.Add;
             Application.quitting -= onQuit;
         }
 
-        private void onQuit()
-        {
-            QuitCalled = true;
-        }
+        private void onQuit() => QuitCalled = true;
     }
 }

@@ -137,11 +137,8 @@ namespace Brarario
     /// </summary>
     public sealed class PublicAPIAttribute : Attribute
     {
-        public readonly string Comment;
-
         public PublicAPIAttribute(string comment)
         {
-            Comment = comment;
         }
     }
 }
