@@ -140,7 +140,7 @@ namespace BrararioTests
         {
             File.WriteAllText(GameMainMb.BUILD_VALIDATION_FILE, "");
             m_scene.SendMessage("Start");
-            Assert.Equal("Build validation failed. ", File.ReadAllText(GameMainMb.BUILD_VALIDATION_FILE));
+            Assert.Equal("Build validation failed. Not obfuscated!", File.ReadAllText(GameMainMb.BUILD_VALIDATION_FILE));
             File.Delete(GameMainMb.BUILD_VALIDATION_FILE);
             Assert.True(QuitCalled && Logged("Not obfuscated!"));
             Assert.All(Entries.Where(x => x.Type == LogType.Error), x => Assert.Equal("Not obfuscated!", x.Message));

@@ -10,9 +10,9 @@ namespace Brarario
             return (int)Math.Round(value);
         }
 
-        public static int FloorToInt(this float value)
+        public static int CeilToInt(this float value)
         {
-            return (int)Math.Floor(value);
+            return (int)Math.Ceiling(value);
         }
 
         public static Fix32 ToFix32(this float value)

@@ -54,7 +54,7 @@ namespace Assets.Utils {
                 AnimationClip clip =
                     Animator.runtimeAnimatorController.animationClips[i];
                 // For example, a 5 s clip with SamplesPerSec 1 gives samples = 5.
-                int samples = (clip.length / SamplesPerSec).FloorToInt();
+                int samples = (clip.length * SamplesPerSec).CeilToInt();
                 Lyst<KeyValuePair<Vector3, Quaternion>> locations =
                     new Lyst<KeyValuePair<Vector3, Quaternion>>(samples + 1);
 
@@ -62,11 +62,12 @@ namespace Assets.Utils {
                 Color color = colors[i % colors.Length];
 
                 // Each pass records the pose left by the previous sample before taking the next
-                // one.
+                // one. Rounding samples up records every step before the clip's end; the last pass
+                // samples at or past the end, which the end pose below replaces.
                 for (int j = 1; j <= samples; j++) {
                     locations.Add(
                         new KeyValuePair<Vector3, Quaternion>(transform.position, transform.rotation));
-                    clip.SampleAnimation(gameObject, j*SamplesPerSec);
+                    clip.SampleAnimation(gameObject, j/SamplesPerSec);
                 }
 
                 // The clip's end pose is always recorded last.

@@ -10,14 +10,16 @@ namespace Assets.Utils {
     static class BuildValidator {
 
         /// <summary>
-        /// Uses &amp;= rather than &amp;&amp; so every check runs and logs its failures.
+        /// Uses &amp;= rather than &amp;&amp; so every check runs and logs its failures. The first
+        /// error set is the one returned.
         /// </summary>
         public static bool Validate(out string error) {
             error = null;
 
             var ok = checkEditor(out error);
-            ok &= checkAssembly(typeof(BuildInfo).Assembly, out error);
-            ok &= checkBuildData("Unity Module", Brarario.Unity.BuildInfo.Data, out error);
+            ok &= checkAssembly(typeof(BuildInfo).Assembly, out string assemblyError);
+            ok &= checkBuildData("Unity Module", Brarario.Unity.BuildInfo.Data, out string buildDataError);
+            error = error ?? assemblyError ?? buildDataError;
             return ok;
         }
 

@@ -120,5 +120,18 @@ namespace Assets.Utils
           m_drawArgsBuffer, 0, null, ShadowCastingMode.On, true, 0, null, LightProbeUsage.Off );
       }
     }
+
+    public void OnDisable()
+    {
+      // Unity also calls this before destroying the component and before a script reload. The
+      // buffers and the cloned material are released here and rebuilt by the next Update.
+      if ( m_detailsDataBuffer == null ) { return; }
+      UpdateData = true;
+      m_drawArgsBuffer.Dispose();
+      m_drawArgsBuffer = null;
+      m_detailsDataBuffer.Dispose();
+      m_detailsDataBuffer = null;
+      if ( MaterialClone ) { DestroyImmediate( MaterialClone ); }
+    }
   }
 }

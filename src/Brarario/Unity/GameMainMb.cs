@@ -243,8 +243,8 @@ namespace Brarario.Unity
             catch (Exception ex)
             {
                 // If the writer was opened and subscribed but the first flush threw, the handlers
-                // stay attached. With the writer cleared they do nothing.
-                m_logWriter = Option<StreamWriter>.None;
+                // stay attached. With the writer closed and cleared they do nothing.
+                dropLogWriter();
                 Log.Exception(ex, "Failed to start logging to file.");
             }
             // Pruning has its own try block, so old logs are still removed when opening the new
@@ -293,8 +293,23 @@ namespace Brarario.Unity
                 // The writer is dropped before logging the failure, so if that exception entry
                 // comes back through LogReceived, logToWriter returns early instead of failing
                 // again.
-                m_logWriter = Option<StreamWriter>.None;
+                dropLogWriter();
                 Log.Exception(ex, "Failed to write log to file. Terminating logging.");
+            }
+        }
+
+        private void dropLogWriter()
+        {
+            StreamWriter writer = m_logWriter.ValueOrNull;
+            m_logWriter = Option<StreamWriter>.None;
+            try
+            {
+                // Closing flushes the text that could not be written; when that fails again, the
+                // file is closed all the same.
+                writer?.Dispose();
+            }
+            catch (IOException)
+            {
             }
         }
 
