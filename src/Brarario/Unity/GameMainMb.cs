@@ -47,35 +47,33 @@ namespace Brarario.Unity
 
         private static ImmutableArray<StaticIslandMapPreviewData> getMaps(ImmutableArray<AvailableModData> mods)
         {
-            Lyst<StaticIslandMapPreviewData> lyst = new Lyst<StaticIslandMapPreviewData>();
-            ImmutableArray<AvailableModData>.Enumerator enumerator = mods.GetEnumerator();
-            while (enumerator.MoveNext())
+            Lyst<StaticIslandMapPreviewData> maps = new Lyst<StaticIslandMapPreviewData>();
+            foreach (AvailableModData mod in mods)
             {
-                AvailableModData current = enumerator.Current;
                 try
                 {
                     // GetMaps is optional; a mod without a public static GetMaps is skipped
                     // without a message.
-                    MethodInfo methodInfo = current.ModType.GetMethod("GetMaps", BindingFlags.Static | BindingFlags.Public);
+                    MethodInfo methodInfo = mod.ModType.GetMethod("GetMaps", BindingFlags.Static | BindingFlags.Public);
                     if (methodInfo == null)
                         continue;
                     // An exact return type check keeps the cast after Invoke from failing; a
                     // mismatch is logged and that mod skipped.
                     if (methodInfo.ReturnType != typeof(ImmutableArray<StaticIslandMapPreviewData>))
                     {
-                        Log.Error("Invalid return type of " + current.ModType.Name + ".GetMaps.");
+                        Log.Error("Invalid return type of " + mod.ModType.Name + ".GetMaps.");
                         continue;
                     }
-                    lyst.AddRange((ImmutableArray<StaticIslandMapPreviewData>)methodInfo.Invoke(null, null));
+                    maps.AddRange((ImmutableArray<StaticIslandMapPreviewData>)methodInfo.Invoke(null, null));
                 }
                 catch (Exception ex)
                 {
-                    Log.Exception(ex, string.Format("Failed to load maps from mod '{0}'.", current.ModType));
+                    Log.Exception(ex, string.Format("Failed to load maps from mod '{0}'.", mod.ModType));
                 }
             }
             // Maps are ordered by difficulty, then by name id with ordinal comparison, so the
             // order does not depend on culture; with equal difficulty, "B" sorts before "a".
-            return lyst.OrderBy(x => (int)x.Difficulty).ThenBy(x => x.Name.Id, StringComparer.Ordinal).ToImmutableArray();
+            return maps.OrderBy(x => x.Difficulty).ThenBy(x => x.Name.Id, StringComparer.Ordinal).ToImmutableArray();
         }
 
         [PublicAPI("Unity MB API")]
@@ -86,8 +84,7 @@ namespace Brarario.Unity
             startLoggingToGraylog();
             if (File.Exists(BUILD_VALIDATION_FILE))
             {
-                string error;
-                bool isValid = BuildValidator.Validate(out error);
+                bool isValid = BuildValidator.Validate(out string error);
                 File.WriteAllText(BUILD_VALIDATION_FILE, isValid ? "Build validation passed." : "Build validation failed. " + error);
                 terminateProgram();
                 return;
@@ -177,8 +174,8 @@ namespace Brarario.Unity
         private static void terminateProgram()
         {
             // Cameras are deactivated because Application.Quit does nothing in the editor.
-            foreach (Camera allCamera in UnityEngine.GameObject.FindObjectsOfType<Camera>())
-                allCamera.gameObject.SetActive(false);
+            foreach (Camera camera in FindObjectsOfType<Camera>())
+                camera.gameObject.SetActive(false);
             Application.Quit();
         }
 
@@ -196,8 +193,8 @@ namespace Brarario.Unity
         {
             // The threaded event can fire from any thread, so unityLogReceived must not touch
             // scene objects.
-            UnityEngine.Application.logMessageReceivedThreaded += unityLogReceived;
-            UnityEngine.Debug.Log("Unity logging registered");
+            Application.logMessageReceivedThreaded += unityLogReceived;
+            Debug.Log("Unity logging registered");
         }
 
         private static void unityLogReceived(string message, string stacktrace, UnityEngine.LogType type)
@@ -222,7 +219,7 @@ namespace Brarario.Unity
                 default:
                     // Unknown Unity types are reported, then still forwarded as errors so the
                     // message is not lost.
-                    Log.Error(string.Format("Unhandled unity log type {0}", (object)type));
+                    Log.Error(string.Format("Unhandled unity log type {0}", type));
                     Log.Custom(Brarario.Logging.LogType.Error, message, stacktrace);
                     break;
             }
@@ -235,8 +232,8 @@ namespace Brarario.Unity
             {
                 string timestampedFilePath = m_fsHelper.GetTimestampedFilePath("", FileType.Logs);
                 m_logWriter = new StreamWriter(timestampedFilePath);
-                Log.LogReceived += new Action<LogEntry>(logToWriter);
-                Brarario.Assert.AssertFired += new Action<LogEntry>(logToWriter);
+                Log.LogReceived += logToWriter;
+                Brarario.Assert.AssertFired += logToWriter;
                 Log.InfoDebug("Started logging to file");
                 m_logWriter.Value.Flush();
             }
@@ -251,24 +248,24 @@ namespace Brarario.Unity
             // log failed.
             try
             {
-                int num = 0;
-                long val1 = 0;
+                int prunedCount = 0;
+                long prunedBytes = 0;
                 string extension = m_fsHelper.GetExtension(FileType.Logs);
                 // Deletes files with the log extension created more than five days ago, measured
                 // in UTC.
-                DateTime dateTime = DateTime.UtcNow.AddDays(-5.0);
+                DateTime cutoff = DateTime.UtcNow.AddDays(-5.0);
                 foreach (FileInfo file in new DirectoryInfo(dirPath).GetFiles())
                 {
-                    if (file.CreationTimeUtc < dateTime && file.Name.EndsWith(extension))
+                    if (file.CreationTimeUtc < cutoff && file.Name.EndsWith(extension))
                     {
-                        val1 += file.Length;
+                        prunedBytes += file.Length;
                         file.Delete();
-                        ++num;
+                        ++prunedCount;
                     }
                 }
 
-                if (num > 0)
-                    Log.Info(string.Format("Pruned {0} log files with total size of {1} kB.", (object)num, (object)(val1 / 1024L)));
+                if (prunedCount > 0)
+                    Log.Info(string.Format("Pruned {0} log files with total size of {1} kB.", prunedCount, prunedBytes / 1024L));
             }
             catch (Exception ex)
             {
@@ -318,8 +315,8 @@ namespace Brarario.Unity
             if (m_logWriter.IsNone)
                 return;
             Log.Info("Closing file logging");
-            Log.LogReceived -= new Action<LogEntry>(logToWriter);
-            Brarario.Assert.AssertFired -= new Action<LogEntry>(logToWriter);
+            Log.LogReceived -= logToWriter;
+            Brarario.Assert.AssertFired -= logToWriter;
             m_logWriter.Value.Flush();
             m_logWriter.Value.Close();
             m_logWriter = Option<StreamWriter>.None;
