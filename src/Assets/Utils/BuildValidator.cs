@@ -14,8 +14,6 @@ namespace Assets.Utils {
         /// error set is the one returned.
         /// </summary>
         public static bool Validate(out string error) {
-            error = null;
-
             var ok = checkEditor(out error);
             ok &= checkAssembly(typeof(BuildInfo).Assembly, out string assemblyError);
             ok &= checkBuildData("Unity Module", Brarario.Unity.BuildInfo.Data, out string buildDataError);

@@ -30,7 +30,7 @@ namespace Assets.Utils
     /// <summary>
     /// Eight 4-byte fields make 32 bytes, which must match the shader's per-instance struct stride.
     /// </summary>
-    public const int INSTANCE_DATA_SIZE = 2 * sizeof( int ) + 4 * sizeof( int ) + 2 * sizeof( uint );
+    public const int INSTANCE_DATA_SIZE = 6 * sizeof( int ) + 2 * sizeof( uint );
 
     [Header( "Instancing data" )]
     public List<InstanceData> Data = new List<InstanceData> { new InstanceData() };

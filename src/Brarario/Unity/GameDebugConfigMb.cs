@@ -367,7 +367,7 @@ namespace Brarario.Unity
 
         public IConfig GetConfig()
         {
-            var conf = new SquareMapGeneratorConfig()
+            return new SquareMapGeneratorConfig()
             {
                 TerrainWidth = TerrainWidth,
                 TerrainHeight = TerrainHeight,
@@ -379,7 +379,6 @@ namespace Brarario.Unity
                 ? new Proto.ID(ForestProtoId)
                 : (Proto.ID?)null,
             };
-            return conf;
         }
     }
 
